@@ -57,10 +57,10 @@ namespace ZenbeRo
             }
             try
             {
-                // A trailing backslash is required because the relative paths are appended to
-                // Folder directly.
-                if (Folder.LastIndexOf("\\") != Folder.Length - 1)
-                    Folder += "\\";
+                // A trailing directory separator is required because the relative paths are
+                // appended to Folder directly.
+                if (Folder.LastIndexOf(Path.DirectorySeparatorChar) != Folder.Length - 1)
+                    Folder += Path.DirectorySeparatorChar;
                 // 扫描所有文件及文件大小
                 string FileInfo = Scan(Folder, "");
                 // 去除尾部收尾数据
@@ -133,9 +133,9 @@ namespace ZenbeRo
             }
             foreach (DirectoryInfo di in dir.GetDirectories())
             {
-                // Subfolder paths build on the relative prefix with a trailing backslash, so paths
-                // stay relative to the root folder.
-                Paths += Scan(ParentFolder, Folder + di.Name + @"\");
+                // Subfolder paths build on the relative prefix with a trailing directory separator,
+                // so paths stay relative to the root folder.
+                Paths += Scan(ParentFolder, Folder + di.Name + Path.DirectorySeparatorChar);
             }
             return Paths;
         }
@@ -150,8 +150,8 @@ namespace ZenbeRo
             if (!Directory.Exists(Folder)) Directory.CreateDirectory(Folder);
             try
             {
-                if (Folder.LastIndexOf("\\") != Folder.Length - 1)
-                    Folder += "\\";
+                if (Folder.LastIndexOf(Path.DirectorySeparatorChar) != Folder.Length - 1)
+                    Folder += Path.DirectorySeparatorChar;
                 string BaseFolder = Path.GetFullPath(Folder);
                 // 读取文件配置
                 // 读取需要对象
@@ -169,9 +169,7 @@ namespace ZenbeRo
                 // 转换成文本数据
                 string FileInfos = System.Text.Encoding.Default.GetString(Convert.FromBase64String(System.Text.Encoding.ASCII.GetString(FileInfoBytes)));
 
-                // An index with no '|' means one file or none, so such a package is rejected here
-                // even though Zip can write a valid one-file index.
-                if (!FileInfos.Contains("|")) return false;
+                if (FileInfos.Length == 0) return false;
                 string[] DataFiles = FileInfos.Split('|');
                 for (int i = 0; i < DataFiles.Length; i++)
                 {

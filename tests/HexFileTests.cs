@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
 using Xunit;
 using ZenbeRo;
 
@@ -23,5 +25,64 @@ public class HexFileTests : IDisposable
         Assert.Equal(original, File.ReadAllBytes(At("back")));
 
         Assert.False(HexFile.XorFile(At("missing"), At("y")));
+    }
+
+    private static void AssertSameTree(string expected, string actual)
+    {
+        string[] files = Directory.GetFiles(expected, "*", SearchOption.AllDirectories)
+            .Select(f => Path.GetRelativePath(expected, f)).Order().ToArray();
+        Assert.Equal(files, Directory.GetFiles(actual, "*", SearchOption.AllDirectories)
+            .Select(f => Path.GetRelativePath(actual, f)).Order().ToArray());
+        foreach (string f in files)
+            Assert.Equal(File.ReadAllBytes(Path.Combine(expected, f)), File.ReadAllBytes(Path.Combine(actual, f)));
+    }
+
+    [Fact]
+    public void ZipThenUnZipRestoresNestedTreeOverOldFiles()
+    {
+        Directory.CreateDirectory(At("in/sub"));
+        File.WriteAllText(At("in/a.txt"), "alpha");
+        File.WriteAllBytes(At("in/sub/b.bin"), Enumerable.Range(0, 20000).Select(i => (byte)(i * 7)).ToArray());
+        File.WriteAllBytes(At("in/sub/empty"), new byte[0]);
+        File.WriteAllBytes(At("pkg"), new byte[50000]);
+        Directory.CreateDirectory(At("out"));
+        File.WriteAllText(At("out/a.txt"), "an older and longer a.txt");
+
+        Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
+        Assert.True(HexFile.UnZip(At("pkg"), At("out")), HexFile.Error);
+        AssertSameTree(At("in"), At("out"));
+    }
+
+    [Fact]
+    public void ZipThenUnZipOfOneFileFolderIntoMissingFolder()
+    {
+        Directory.CreateDirectory(At("in"));
+        File.WriteAllText(At("in/only.txt"), "single");
+
+        Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
+        Assert.True(HexFile.UnZip(At("pkg"), At("new/out")), HexFile.Error);
+        AssertSameTree(At("in"), At("new/out"));
+    }
+
+    [Fact]
+    public void MissingFolderOrPackageFailsWithError()
+    {
+        Assert.False(HexFile.Zip(At("pkg"), At("missing")));
+        Assert.Equal("目标文件夹丢失！", HexFile.Error);
+        Assert.False(HexFile.UnZip(At("missing.pkg"), At("out")));
+        Assert.Equal("目标包不存在！", HexFile.Error);
+    }
+
+    [Fact]
+    public void UnZipSkipsEntryOutsideFolderAndKeepsNextAligned()
+    {
+        string sep = Path.DirectorySeparatorChar.ToString();
+        string index = Convert.ToBase64String(Encoding.UTF8.GetBytes($"..{sep}outside.txt,3|inside.txt,2"));
+        byte[] package = Encoding.ASCII.GetBytes(index.Length.ToString().PadLeft(10, '\0') + index + "BADok");
+        File.WriteAllBytes(At("pkg"), package);
+
+        Assert.True(HexFile.UnZip(At("pkg"), At("out")));
+        Assert.False(File.Exists(At("outside.txt")));
+        Assert.Equal("ok", File.ReadAllText(At("out/inside.txt")));
     }
 }
