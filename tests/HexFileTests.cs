@@ -27,14 +27,17 @@ public class HexFileTests : IDisposable
         Assert.False(HexFile.XorFile(At("missing"), At("y")));
     }
 
-    private static void AssertSameTree(string expected, string actual)
+    private void AssertRoundTrip(string target)
     {
-        string[] files = Directory.GetFiles(expected, "*", SearchOption.AllDirectories)
-            .Select(f => Path.GetRelativePath(expected, f)).Order().ToArray();
-        Assert.Equal(files, Directory.GetFiles(actual, "*", SearchOption.AllDirectories)
-            .Select(f => Path.GetRelativePath(actual, f)).Order().ToArray());
+        Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
+        Assert.True(HexFile.UnZip(At("pkg"), target), HexFile.Error);
+        string source = At("in");
+        string[] files = Directory.GetFiles(source, "*", SearchOption.AllDirectories)
+            .Select(f => Path.GetRelativePath(source, f)).Order().ToArray();
+        Assert.Equal(files, Directory.GetFiles(target, "*", SearchOption.AllDirectories)
+            .Select(f => Path.GetRelativePath(target, f)).Order().ToArray());
         foreach (string f in files)
-            Assert.Equal(File.ReadAllBytes(Path.Combine(expected, f)), File.ReadAllBytes(Path.Combine(actual, f)));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(source, f)), File.ReadAllBytes(Path.Combine(target, f)));
     }
 
     [Fact]
@@ -48,9 +51,7 @@ public class HexFileTests : IDisposable
         Directory.CreateDirectory(At("out"));
         File.WriteAllText(At("out/a.txt"), "an older and longer a.txt");
 
-        Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
-        Assert.True(HexFile.UnZip(At("pkg"), At("out")), HexFile.Error);
-        AssertSameTree(At("in"), At("out"));
+        AssertRoundTrip(At("out"));
     }
 
     [Fact]
@@ -59,9 +60,7 @@ public class HexFileTests : IDisposable
         Directory.CreateDirectory(At("in"));
         File.WriteAllText(At("in/only.txt"), "single");
 
-        Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
-        Assert.True(HexFile.UnZip(At("pkg"), At("new/out")), HexFile.Error);
-        AssertSameTree(At("in"), At("new/out"));
+        AssertRoundTrip(At("new/out"));
     }
 
     [Fact]
