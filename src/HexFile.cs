@@ -75,13 +75,13 @@ namespace ZenbeRo
                 // must match there.
                 byte[] addr = new byte[10];
                 Array.Copy(FileInfoLength, 0, addr, addr.Length - FileInfoLength.Length, FileInfoLength.Length);
-                Stream fso = File.OpenWrite(FilePath);
+                using Stream fso = File.OpenWrite(FilePath);
                 BinaryWriter w = new BinaryWriter(fso);
                 w.Write(addr, 0, 10);
                 w.Write(FileInfoBytes, 0, FileInfoBytes.Length);
                 // Entry order here must match the data order written below. UnZip reads the data
                 // back purely by this order and the stored sizes, with no markers between files.
-                string[] DataFiles = FileInfo.Split('|');
+                string[] DataFiles = FileInfo.Split('|', StringSplitOptions.RemoveEmptyEntries);
                 foreach (string DataFile in DataFiles)
                 {
                     string[] _DataFile = DataFile.Split(',');
@@ -89,7 +89,7 @@ namespace ZenbeRo
                     // The size comes from the scan, not from the file now. If a file changes after
                     // Scan, the package data no longer matches its header entry.
                     long FileSize = Convert.ToInt64(_DataFile[1]);
-                    Stream wfso = File.OpenRead(sfso);
+                    using Stream wfso = File.OpenRead(sfso);
                     BinaryReader r = new BinaryReader(wfso);
                     byte[] bytes = new byte[8192];
                     // The copy runs in k full 8192-byte blocks plus a remainder v. For example,
@@ -155,7 +155,7 @@ namespace ZenbeRo
                 string BaseFolder = Path.GetFullPath(Folder);
                 // 读取文件配置
                 // 读取需要对象
-                Stream fso = File.OpenRead(FilePath);
+                using Stream fso = File.OpenRead(FilePath);
                 // 创建文件读取
                 BinaryReader r = new BinaryReader(fso);
                 // 读取数据
@@ -171,15 +171,17 @@ namespace ZenbeRo
 
                 if (FileInfos.Length == 0) return false;
                 string[] DataFiles = FileInfos.Split('|');
+                bool AllWritten = true;
                 for (int i = 0; i < DataFiles.Length; i++)
                 {
-                    // A failure on one entry is logged and the loop moves on. The returned true
-                    // does not mean every file was written.
+                    // A failure on one entry is logged, the rest of its data is skipped and the loop
+                    // moves on. UnZip then returns false.
+                    long Start = r.BaseStream.Position, FilSize = 0;
                     try
                     {
                         string[] _DataFile = DataFiles[i].Split(',');
                         FileInfo tfso = new FileInfo(Folder + _DataFile[0]);
-                        long FilSize = Convert.ToInt64(_DataFile[1]);
+                        FilSize = Convert.ToInt64(_DataFile[1]);
                         // Entries resolving outside BaseFolder, for example through "..\", are not
                         // written. Their data is still skipped by seeking FilSize bytes, so the
                         // next entry stays aligned with its data.
@@ -205,7 +207,7 @@ namespace ZenbeRo
 
                             }
                         }
-                        Stream wfso = File.OpenWrite(tfso.FullName);
+                        using Stream wfso = File.OpenWrite(tfso.FullName);
                         BinaryWriter w = new BinaryWriter(wfso);
                         byte[] bytes = new byte[8192];
                         long k = FilSize / bytes.Length;
@@ -227,13 +229,15 @@ namespace ZenbeRo
                     }
                     catch (Exception ex)
                     {
+                        r.BaseStream.Seek(Start + FilSize, SeekOrigin.Begin);
+                        AllWritten = false;
                         Error = ex.Message;
                         Console.WriteLine(ex.Message);
                     }
                 }
                 // 关闭读取
                 r.Close();
-                return true;
+                return AllWritten;
             }
             catch (Exception ex)
             {

@@ -73,7 +73,7 @@ public class HexFileTests : IDisposable
     }
 
     [Fact]
-    public void UnZipSkipsEntryOutsideFolderAndKeepsNextAligned()
+    public void UnZipSkipsEntryOutsideFolderOrUnwritableAndKeepsNextAligned()
     {
         string sep = Path.DirectorySeparatorChar.ToString();
         string index = Convert.ToBase64String(Encoding.UTF8.GetBytes($"..{sep}outside.txt,3|inside.txt,2"));
@@ -83,5 +83,13 @@ public class HexFileTests : IDisposable
         Assert.True(HexFile.UnZip(At("pkg"), At("out")));
         Assert.False(File.Exists(At("outside.txt")));
         Assert.Equal("ok", File.ReadAllText(At("out/inside.txt")));
+
+        Directory.CreateDirectory(At("in/sub"));
+        File.WriteAllText(At("in/a.txt"), "AAA");
+        File.WriteAllText(At("in/sub/b.txt"), "bb");
+        Directory.CreateDirectory(At("out/a.txt"));
+        Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
+        Assert.False(HexFile.UnZip(At("pkg"), At("out")));
+        Assert.Equal("bb", File.ReadAllText(At("out/sub/b.txt")));
     }
 }
