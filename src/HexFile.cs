@@ -19,7 +19,7 @@ namespace ZenbeRo
                 {
                     // XOR with 255 inverts every bit, so running this twice restores the original
                     // bytes.
-                    fileData[i] = (byte)(byte)(fileData[i] ^ 255);
+                    fileData[i] = (byte)(fileData[i] ^ 255);
                 }
 
                 // 将处理后的数据写回文件
