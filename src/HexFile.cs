@@ -77,7 +77,7 @@ namespace ZenbeRo
                 Array.Copy(FileInfoLength, 0, addr, addr.Length - FileInfoLength.Length, FileInfoLength.Length);
                 using Stream fso = File.OpenWrite(FilePath);
                 BinaryWriter w = new BinaryWriter(fso);
-                w.Write(addr, 0, 10);
+                w.Write(addr, 0, addr.Length);
                 w.Write(FileInfoBytes, 0, FileInfoBytes.Length);
                 // Entry order here must match the data order written below. UnZip reads the data
                 // back purely by this order and the stored sizes, with no markers between files.
