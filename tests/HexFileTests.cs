@@ -32,10 +32,10 @@ public class HexFileTests : IDisposable
         Assert.True(HexFile.Zip(At("pkg"), At("in")), HexFile.Error);
         Assert.True(HexFile.UnZip(At("pkg"), target), HexFile.Error);
         string source = At("in");
-        string[] files = Directory.GetFiles(source, "*", SearchOption.AllDirectories)
-            .Select(f => Path.GetRelativePath(source, f)).Order().ToArray();
-        Assert.Equal(files, Directory.GetFiles(target, "*", SearchOption.AllDirectories)
-            .Select(f => Path.GetRelativePath(target, f)).Order().ToArray());
+        string[] RelativeFiles(string root) => Directory.GetFiles(root, "*", SearchOption.AllDirectories)
+            .Select(f => Path.GetRelativePath(root, f)).Order().ToArray();
+        string[] files = RelativeFiles(source);
+        Assert.Equal(files, RelativeFiles(target));
         foreach (string f in files)
             Assert.Equal(File.ReadAllBytes(Path.Combine(source, f)), File.ReadAllBytes(Path.Combine(target, f)));
     }
